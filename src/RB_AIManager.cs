@@ -153,8 +153,10 @@ public class RB_AIManager : MonoBehaviour {
         yield return new WaitForSeconds(1f);
         Counter.SetActive(false);
         yield return new WaitForSeconds(1f);
+        CurrentState = GameState.GameStart;
         for (int i = 0; i < RB_AIs.Count; i++)
         {
+            RB_AIs[i].m_Rigidbody.isKinematic = false;
             RB_AIs[i].ResumeAutoMove();
         }
         Log.SetActive(false);
@@ -171,8 +173,8 @@ public class RB_AIManager : MonoBehaviour {
             // least AIPrefabs.Length entries.
             GameObject obj = Instantiate(AIPrefabs[i], AISpawns[i].position, AISpawns[i].rotation);
             obj.name = ShuffledNames[i];
-            // i is zero-based, so the first join reads "(0/5)" when AICount is 5.
-            LogText.text = "<color=red>" + obj.name + "</color>" + " JOINED" + " (" + i + "/" + AICount + ")";
+            // i is zero-based, so the first join reads "(1/5)" when AICount is 5.
+            LogText.text = "<color=red>" + obj.name + "</color>" + " JOINED" + " (" + (i + 1) + "/" + AICount + ")";
             randWait = Random.Range(0.2f, 0.5f);
             yield return new WaitForSeconds(randWait);
         }
