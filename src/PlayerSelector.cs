@@ -67,6 +67,8 @@ public class PlayerSelector : MonoBehaviour
 
         PlayerPrefabs[index].SetActive(true);
         CurrentPlayer = PlayerPrefabs[index];
+        // Drags steer the shown character.
+        CurrentPlayer.GetComponent<RB_Player>().p_event.Player_t = CurrentPlayer.transform;
         RB_AIManager.Instance.ButtonPressedSFX();
     }
 

@@ -84,9 +84,9 @@ public class RB_AI : RB_Collision
     void GetNearestTarget(Transform seeker)
     {
         Target = null;
+        closestDist = 1000;
         foreach (RB_Collision cube in RB_AIManager.Instance.RB_AIs)
         {
-            closestDist = 1000;
             float distance = 0f;
 
             if (seeker != null && cube.m_Transform != null)
@@ -99,11 +99,14 @@ public class RB_AI : RB_Collision
                 {
                     closestDist = distance;
                     Target = cube.m_Transform;
-                    // Occupied marks the rival as claimed so other AIs skip it until ResetTargets
-                    // clears it.
-                    cube.Occupied = true;
                 }
             }
+        }
+        // Occupied marks the nearest rival as claimed so other AIs skip it until ResetTargets clears
+        // it.
+        if (Target != null)
+        {
+            Target.GetComponent<RB_Collision>().Occupied = true;
         }
     }
 

@@ -86,8 +86,10 @@ public class RB_AIManager : MonoBehaviour {
     {
         // Called from EasyMonetizer when  Rewarded video has been completed 
         print("Rewarded video call back Received. You can give your rewards here !");
-        // Each completed video doubles the current Reward, e.g. 260 becomes 520, and refreshes the
-        // label.
+        // Each completed video doubles the current Reward, e.g. 260 becomes 520, refreshes the label
+        // and credits the extra, as the reward itself was credited at the end of the match.
+        SaveData.Instance.Coins += Reward;
+        GDK_SaveLoad.SaveProgress();
         Reward = Reward * 2;
         RewardCoins.text = Reward.ToString();
     }
