@@ -9,7 +9,7 @@ public class MenuTests
 {
     internal static ArenaScene Boot(string folder = null) => ArenaScene.Boot(folder ?? Directory.CreateTempSubdirectory("arena-tops-test-").FullName);
     internal static string[] Shown(ArenaScene s) => s.Selector.PlayerPrefabs.Where(p => p.activeSelf).Select(p => p.name).ToArray();
-    internal static string[] Played(Component c) => c.GetComponent<AudioSource>().Played?.Select(a => a.name).ToArray() ?? new string[0];
+    internal static string[] Played(Component c) => c.GetComponent<AudioSource>().Played.Select(a => a.name).ToArray();
 
     [Fact]
     public void Menu_has_a_button_per_character_pads_the_unlocks_and_shows_the_saved_top()
