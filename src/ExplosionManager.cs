@@ -51,6 +51,8 @@ public class ExplosionManager : MonoBehaviour {
 	public IEnumerator StartExplosionCountdown()
 	{
 		yield return new WaitForSeconds(5f);
+        // Shrunk again here, as the last growth left it full size.
+        Explosion.localScale = new Vector3(0.1f, 0.1f, 0.1f);
         Crosshair.SetActive(true);
         InvokeRepeating("ChangePosition", 0f, 2f);
         WarningObj.SetActive(true);
@@ -120,7 +122,9 @@ public class ExplosionManager : MonoBehaviour {
     private void DeactivateExplosion()
     {
         ExplosionEffect.SetActive(false);
-        // Resetting the flag 4 s after the blast is what lets a later trigger explode again.
+        // Resetting the flag 4 s after the blast is what lets a later trigger explode again. Tops that
+        // entered after the blast are dropped, so they are not thrown back at the next one.
         Exploded = false;
+        CollidedTops.Clear();
     }
 }

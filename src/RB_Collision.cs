@@ -47,7 +47,7 @@ public class RB_Collision : MonoBehaviour
             }
             Invoke("ResumeAutoMove", 0.4f);
         }
-        if (collision.gameObject.CompareTag("Out"))
+        if (collision.gameObject.CompareTag("Out") && !isDead)
         {
             if(LastCollidedObject != null)
             {
@@ -60,8 +60,7 @@ public class RB_Collision : MonoBehaviour
             }
             m_Audio.PlayOneShot(PocketSound);
 
-            // isDead keeps a knockout from counting twice if Out is touched again before
-            // destruction. Only knockouts by the player count.
+            // Only knockouts by the player count.
             if (LastCollidedObject != null && LastCollidedObject.GetComponent<RB_Player>() && !isDead)
             {
                 isDead = true;
@@ -83,6 +82,8 @@ public class RB_Collision : MonoBehaviour
                     RB_AIManager.Instance.GameLose(string.Empty);
                 }
             }
+            // isDead keeps a second touch of Out before destruction from running all this again.
+            isDead = true;
             Destroy(this.gameObject, 0.2f);
         }
     }

@@ -151,10 +151,10 @@ public class MatchTests
         Assert.Equal("", s.Manager.PocketsText.text);
         s.Bump(p, ai);
         s.KnockOut(ai);
-        Assert.Equal(1.5f, p.m_Rigidbody.mass);
         s.KnockOut(ai);
+        Assert.Equal(1.5f, p.m_Rigidbody.mass);
         Assert.Equal(("1", "3"), (s.Manager.PocketsText.text, s.Manager.BallsLeft.text));
-        Assert.Equal(vibrations + 3, Handheld.Vibrations);
+        Assert.Equal(vibrations + 2, Handheld.Vibrations);
         Assert.Equal("Pocket", Played(ai).Last());
         Assert.DoesNotContain(ai, s.Manager.RB_AIs);
         Engine.Run(0.1f);
@@ -183,6 +183,7 @@ public class MatchTests
         Engine.Run(0.5f);
         s.Blast(s.AIs[0]);
         Engine.Run(0.6f);
+        s.Blast(s.AIs[1]);
         Assert.Equal(-2.5f * pv.z, s.Player.m_Rigidbody.velocity.z, 3);
         Assert.True(e.ExplosionEffect.activeSelf);
         Engine.Run(1f);
@@ -194,6 +195,8 @@ public class MatchTests
         Assert.False(e.ExplosionEffect.activeSelf);
         Engine.Run(1f);
         Assert.True(e.Crosshair.activeSelf);
+        Assert.Equal(0.1f, e.Explosion.localScale.x);
+        Assert.Empty(e.CollidedTops);
     }
 
     [Fact]
@@ -219,6 +222,7 @@ public class MatchTests
         Assert.Equal(GameState.GameWin, s.Manager.CurrentState);
         Assert.True(s.Manager.GameComplete.activeSelf && s.Manager.GameWinObj.activeSelf);
         Assert.Equal(("KILLS : 1", "230", ads + 1), (s.Manager.KillsFinal.text, s.Manager.RewardCoins.text, AdsManager.AdsShown));
+        s.KnockOut(ais[4]);
         GDK_SaveLoad.LoadProgress();
         Assert.Equal(230, SaveData.Instance.Coins);
     }
