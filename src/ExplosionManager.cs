@@ -69,10 +69,11 @@ public class ExplosionManager : MonoBehaviour {
 
     private void OnTriggerEnter(Collider collision)
     {
-        if(collision.gameObject.CompareTag("RB"))
+        if(collision.gameObject.CompareTag("RB") && !Exploded)
         {
             // Every entry schedules Explode 1 s later. The Exploded flag lets only the first of
-            // these act until DeactivateExplosion clears it.
+            // these act until DeactivateExplosion clears it, and keeps tops entering after the
+            // blast off the list, so the next blast does not throw them back.
             CollidedTops.Add(collision.gameObject);
             Invoke("Explode", 1f);
         }
@@ -122,9 +123,7 @@ public class ExplosionManager : MonoBehaviour {
     private void DeactivateExplosion()
     {
         ExplosionEffect.SetActive(false);
-        // Resetting the flag 4 s after the blast is what lets a later trigger explode again. Tops that
-        // entered after the blast are dropped, so they are not thrown back at the next one.
+        // Resetting the flag 4 s after the blast is what lets a later trigger explode again.
         Exploded = false;
-        CollidedTops.Clear();
     }
 }

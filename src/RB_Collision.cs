@@ -61,9 +61,8 @@ public class RB_Collision : MonoBehaviour
             m_Audio.PlayOneShot(PocketSound);
 
             // Only knockouts by the player count.
-            if (LastCollidedObject != null && LastCollidedObject.GetComponent<RB_Player>() && !isDead)
+            if (LastCollidedObject != null && LastCollidedObject.GetComponent<RB_Player>())
             {
-                isDead = true;
                 RB_AIManager.Instance.AddToPocket();
             }
             // AIs leave the list; the player instead triggers the lose screen.
