@@ -85,20 +85,20 @@ public class RB_AI : RB_Collision
     {
         Target = null;
         closestDist = 1000;
-        foreach (RB_Collision cube in RB_AIManager.Instance.RB_AIs)
+        foreach (RB_Collision top in RB_AIManager.Instance.RB_AIs)
         {
             float distance = 0f;
 
-            if (seeker != null && cube.m_Transform != null)
+            if (seeker != null && top.m_Transform != null)
             {
-                distance = Vector3.Distance(seeker.position, cube.m_Transform.position);
+                distance = Vector3.Distance(seeker.position, top.m_Transform.position);
             }
             if (distance < closestDist)
             {
-                if (seeker != cube && cube.m_Transform != m_Transform && !cube.Occupied)
+                if (seeker != top && top.m_Transform != m_Transform && !top.Occupied)
                 {
                     closestDist = distance;
-                    Target = cube.m_Transform;
+                    Target = top.m_Transform;
                 }
             }
         }
@@ -121,8 +121,8 @@ public class RB_AI : RB_Collision
     {
         ResetTargets();
         SwitchSpeed();
-        bool RB = Random.value > 0.5f;
-        if (RB)
+        bool chaseNearest = Random.value > 0.5f;
+        if (chaseNearest)
         {
             GetNearestTarget(m_Transform);
             
