@@ -21,8 +21,7 @@ public class CameraFollow : MonoBehaviour
             // FixedUpdate, deltaTime is the fixed step, so at 0.02 s and SmoothDamp 10 each step
             // covers 20% of the remaining gap.
             Vector3 pos = Target.position - targetOffset;
-            Vector3 lerpPos = Vector3.Lerp(Self.position, pos, Time.deltaTime * SmoothDamp);
-            Self.position = lerpPos;
+            Self.position = Vector3.Lerp(Self.position, pos, Time.deltaTime * SmoothDamp);
         }
     }
     /// <summary>

@@ -96,8 +96,7 @@ public class RB_Collision : MonoBehaviour
     {
         Vector3 scale = transform.localScale + new Vector3(0.15f, 0.15f, 0.15f);
         // Mass grows 0.5 per knockout, so repeat winners are pushed less.
-        float massAdd = transform.GetComponent<Rigidbody>().mass+0.5f;
-        transform.GetComponent<Rigidbody>().mass = massAdd;
+        transform.GetComponent<Rigidbody>().mass += 0.5f;
         transform.DOScale(scale, 1f);
     }
 
