@@ -60,7 +60,7 @@ public class ExplosionManager : MonoBehaviour {
         CancelInvoke();
         yield return new WaitForSeconds(1f);
 		sphereCol.enabled = true;
-        Explosion.DOScale(new Vector3(1f, 1f, 1f), 2f);
+        Explosion.DOScale(Vector3.one, 2f);
         WarningObj.SetActive(false);
 		yield return new WaitForSeconds(2f);
 		sphereCol.enabled = false;

@@ -59,7 +59,7 @@ public class PlayerEvent : MonoBehaviour , IPointerDownHandler, IPointerUpHandle
         }
         // Atan covers -90..90 degrees from +y, and the 180 added for negative y covers the lower
         // half. (1,1) gives 45; (1,-1) gives -45+180 = 135.
-        float angle = Mathf.Atan(d.x / d.y) * 180 / Mathf.PI;
+        float angle = Mathf.Atan(d.x / d.y) * Mathf.Rad2Deg;
         if (d.y < 0)
         {
             angle += 180;

@@ -39,7 +39,7 @@ public class PlayerSelector : MonoBehaviour
         for (int i = 0; i < PlayerPrefabs.Length; i++)
         {
             GameObject obj = Instantiate(TopPrefab, TopParent);
-            obj.transform.localScale = new Vector3(1f, 1f, 1f);
+            obj.transform.localScale = Vector3.one;
             TopButtons.Add(obj.GetComponent<Table>());
             // Passing i maps each button to the prefab at the same position.
             obj.GetComponent<Table>().SetProperties(Tops[i], i, null, this);
